@@ -108,6 +108,7 @@ namespace QCamManagedDriver
     }
 
 
+    [StructLayout(LayoutKind.Sequential)]
     public class QCamM_Frame
     {
         public IntPtr pBuffer;
@@ -126,6 +127,7 @@ namespace QCamManagedDriver
         public UInt32 errorCode;	
         public UInt32 timeStamp;
 
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public UInt32[] _reserved;
 
 
