@@ -26,11 +26,59 @@ namespace QCamManagedDriver
         }
 
 
+        /// <summary>
+        /// Lists up to pList.Length cameras into new items of pList; pNumberInList comes back with
+        /// the number of cameras the driver found.
+        /// </summary>
+        static public QCamM_Err QCamM_ListCameras(QCamM_CamListItem[] pList, ref UInt32 pNumberInList)
+        {
+            QCam_CamListItem* list = stackalloc QCam_CamListItem[pList.Length];
+            UInt32 number = (UInt32)pList.Length;
+            QCam_Err ret = Module1.QCam_ListCameras(list, &number);
+
+            for (int i = 0; i < pList.Length && i < number; i++)
+            {
+                pList[i] = new QCamM_CamListItem();
+                pList[i].cameraId = list[i].cameraId;
+                pList[i].cameraType = list[i].cameraType;
+                pList[i].uniqueId = list[i].uniqueId;
+                pList[i].isOpen = list[i].isOpen;
+            }
+            pNumberInList = number;
+            return (QCamM_Err)ret;
+        }
+
+        static public QCamM_Err QCamM_OpenCamera(UInt32 cameraId, ref IntPtr handle)
+        {
+            fixed (IntPtr* pHandle = &handle)
+            {
+                return (QCamM_Err)Module1.QCam_OpenCamera(cameraId, (void**)pHandle);
+            }
+        }
+
+        static public QCamM_Err QCamM_GetInfo(IntPtr handle, QCamM_Info infoKey, ref UInt32 value)
+        {
+            fixed (UInt32* pValue = &value)
+            {
+                return (QCamM_Err)Module1.QCam_GetInfo((void*)handle, (QCam_Info)infoKey, pValue);
+            }
+        }
+
         static public QCamM_Err QCamM_CloseCamera(IntPtr handle)
         {
             // The IntPtr is reinterpreted, not checked; IntPtr.Zero reaches the driver as a null
             // pointer.
             return (QCamM_Err)Module1.QCam_CloseCamera((void*)handle);
+        }
+
+        /// <summary>
+        /// Allocates the native struct behind pSettings; QCamM_ReleaseCameraSettingsStruct or
+        /// Dispose frees it.
+        /// </summary>
+        static public QCamM_Err QCamM_CreateCameraSettingsStruct(QCamM_SettingsEx pSettings)
+        {
+            pSettings.pNatSetEx = (QCam_SettingsEx*)Module1.AllocateObject((ulong)sizeof(QCam_SettingsEx));
+            return (QCamM_Err)Module1.QCam_CreateCameraSettingsStruct(pSettings.pNatSetEx);
         }
 
         /// <summary>
@@ -83,6 +131,30 @@ namespace QCamManagedDriver
         {
             return (QCamM_Err)Module1.QCam_TranslateSettings((void*)handle,
                                                                     (QCam_Settings*)pSettings.pNatSetEx);
+        }
+
+        static public QCamM_Err QCamM_GetParam(QCamM_SettingsEx pSettings, QCamM_Param paramKey, ref UInt32 value)
+        {
+            fixed (UInt32* pValue = &value)
+            {
+                return (QCamM_Err)Module1.QCam_GetParam((QCam_Settings*)pSettings.pNatSetEx, (QCam_Param)paramKey, pValue);
+            }
+        }
+
+        static public QCamM_Err QCamM_GetParamS32(QCamM_SettingsEx pSettings, QCamM_ParamS32 paramKey, ref Int32 value)
+        {
+            fixed (Int32* pValue = &value)
+            {
+                return (QCamM_Err)Module1.QCam_GetParamS32((QCam_Settings*)pSettings.pNatSetEx, (QCam_ParamS32)paramKey, pValue);
+            }
+        }
+
+        static public QCamM_Err QCamM_GetParam64(QCamM_SettingsEx pSettings, QCamM_Param64 paramKey, ref UInt64 value)
+        {
+            fixed (UInt64* pValue = &value)
+            {
+                return (QCamM_Err)Module1.QCam_GetParam64((QCam_Settings*)pSettings.pNatSetEx, (QCam_Param64)paramKey, pValue);
+            }
         }
 
         /// <summary>
