@@ -375,6 +375,30 @@ internal class Module1
 	internal static extern void Sleep(uint p0);
 
 	/// <summary>
+	/// Queues frame p1 on camera p0. The driver calls p2 with p3 and p4 when the frame completes.
+	/// </summary>
+	[DllImport("QCamDriver", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern QCam_Err QCam_QueueFrame(void* p0, QCam_Frame* p1, QCam_AsyncCallback p2, void* p3, uint p4);
+
+	/// <summary>
+	/// Queues settings p1 for camera p0. The driver calls p2 with p3 and p4 once they are applied.
+	/// </summary>
+	[DllImport("QCamDriver", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern QCam_Err QCam_QueueSettings(void* p0, QCam_Settings* p1, QCam_AsyncCallback p2, void* p3, uint p4);
+
+	/// <summary>
+	/// The driver calls p0 with p1, and the camera id as userData, when a camera is unplugged.
+	/// </summary>
+	[DllImport("QCamDriver", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern QCam_Err QCam_RegisterUnpluggedCallback(QCam_AsyncCallback p0, void* p1);
+
+	/// <summary>
 	/// The driver calls this with the block it was given when the unplug callback was registered.
 	/// userData is passed through untouched, next to the user data stored in that block.
 	/// </summary>

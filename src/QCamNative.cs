@@ -51,3 +51,9 @@ internal struct QCam_CamListItem
     public uint uniqueId;
     public uint isOpen;
 }
+
+/// <summary>
+/// The driver's completion and unplug callback; Module1's Internal*Callback methods have this form.
+/// </summary>
+[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+internal unsafe delegate void QCam_AsyncCallback(void* userPtr, uint userData, QCam_Err errcode, uint flags);

@@ -95,7 +95,31 @@ typedef struct { uint32_t size; uint32_t state; int64_t value[NKEYS]; } Settings
 _Static_assert(sizeof(Settings) <= 4 * 65, "settings fit the native struct");
 enum { CREATED = 0x51430001, READY = 0x51430002 };
 
-static struct { int plugged, open; int64_t applied[NKEYS]; } cam;
+/* The driver's frame (a caller's buffer and what the camera puts in it) and callback. */
+typedef struct
+{
+    void *pBuffer;
+    uint32_t bufferSize, format, width, height, size;
+    uint16_t bits, frameNumber;
+    uint32_t bayerPattern, errorCode, timeStamp, _reserved[8];
+} Frame;
+typedef void (*AsyncCallback)(void *userPtr, uint32_t userData, int err, uint32_t flags);
+typedef struct { Frame *frame; AsyncCallback callback; void *userPtr; uint32_t userData; } Queued;
+
+#define QUEUE_LEN 16
+
+/* Everything the driver knows of the camera; loading the driver starts it afresh. */
+static struct
+{
+    int plugged, open, streaming;
+    int64_t applied[NKEYS];
+    uint32_t clock;              /* us of exposure since the driver was loaded */
+    uint16_t frame_number;
+    Queued waiting[QUEUE_LEN];
+    int nwaiting;
+    AsyncCallback unplugged;
+    void *unplugged_user;
+} cam;
 
 static int loaded;
 
@@ -149,8 +173,8 @@ static int validate(const int64_t *v)
 int QCam_LoadDriver(void)
 {
     loaded = 1;
+    memset(&cam, 0, sizeof cam);
     cam.plugged = 1;
-    cam.open = 0;
     defaults(cam.applied);
     return qerrSuccess;
 }
@@ -192,6 +216,7 @@ int QCam_CloseCamera(void *handle)
 {
     CHECK_CAMERA(handle);
     cam.open = 0;
+    cam.streaming = 0;
     return qerrSuccess;
 }
 
@@ -366,11 +391,14 @@ static double rate(const int64_t *v, uint32_t i, uint32_t j)
     return light(v, i, j, c) * (c == 0 ? v[K_GAIN_RED] : c == 2 ? v[K_GAIN_BLUE] : 1000) / 1000;
 }
 
+#define IMAGE_W(v) ((v)[K_ROI_W] / (v)[K_BINNING])
+#define IMAGE_H(v) ((v)[K_ROI_H] / (v)[K_BINNING])
+
 /* Valid settings, and a region that lies inside the image they give. */
 static int check_region(const int64_t *v, uint32_t x, uint32_t y, uint32_t w, uint32_t h)
 {
     if (validate(v) != qerrSuccess || w == 0 || h == 0
-        || (int64_t)x + w > v[K_ROI_W] / v[K_BINNING] || (int64_t)y + h > v[K_ROI_H] / v[K_BINNING])
+        || (int64_t)x + w > IMAGE_W(v) || (int64_t)y + h > IMAGE_H(v))
         return qerrInvalidValue;
     return qerrSuccess;
 }
@@ -405,4 +433,110 @@ int QCam_WhiteBalance(Settings *s, uint32_t x, uint32_t y, uint32_t w, uint32_t 
     s->value[K_GAIN_RED] = clamp(K_GAIN_RED, llround(1000 * sum[1] / sum[0]));
     s->value[K_GAIN_BLUE] = clamp(K_GAIN_BLUE, llround(1000 * sum[1] / sum[2]));
     return qerrSuccess;
+}
+
+/* ---- Acquisition ---- */
+
+int QCam_SetStreaming(void *handle, uint32_t enable)
+{
+    CHECK_CAMERA(handle);
+    cam.streaming = enable != 0;
+    return qerrSuccess;
+}
+
+/* Exposes the caller's buffer to the scene at the applied settings and fills in the frame. */
+static void expose(Frame *f)
+{
+    const int64_t *v = cam.applied;
+    const Format *fmt = find_format(v[K_FORMAT]);
+    double scale = v[K_EXPOSURE] * (fmt->bytes == 2 ? 256 : 1), max = fmt->bytes == 2 ? 65535 : 255;
+
+    f->format = v[K_FORMAT];
+    f->width = IMAGE_W(v);
+    f->height = IMAGE_H(v);
+    f->size = QCam_CalcImageSize(f->format, f->width, f->height);
+    f->bits = 8 * fmt->bytes;
+    f->frameNumber = cam.frame_number++;
+    f->bayerPattern = 0;    /* RGGB */
+    cam.clock += v[K_EXPOSURE];
+    f->timeStamp = cam.clock;
+    for (uint32_t j = 0; j < f->height; j++)
+        for (uint32_t i = 0; i < f->width; i++)
+        {
+            double value = fmin(max, round(rate(v, i, j) * scale));
+            if (fmt->bytes == 2)
+                ((uint16_t *)f->pBuffer)[j * f->width + i] = (uint16_t)value;
+            else
+                ((uint8_t *)f->pBuffer)[j * f->width + i] = (uint8_t)value;
+        }
+}
+
+/* Completes the oldest waiting frame: exposed on success, and called back with flags 1. */
+static void complete_first(int err)
+{
+    Queued q = cam.waiting[0];
+    memmove(cam.waiting, cam.waiting + 1, --cam.nwaiting * sizeof cam.waiting[0]);
+    if (err == qerrSuccess)
+        expose(q.frame);
+    q.frame->errorCode = err;
+    q.callback(q.userPtr, q.userData, err, 1);
+}
+
+/* A frame completes at once in free run, and waits for QCam_Trigger under the software trigger. */
+int QCam_QueueFrame(void *handle, Frame *f, AsyncCallback callback, void *userPtr, uint32_t userData)
+{
+    CHECK_CAMERA(handle);
+    if (!cam.streaming)
+        return qerrNotStreaming;
+    if (f->bufferSize < QCam_CalcImageSize(cam.applied[K_FORMAT], IMAGE_W(cam.applied), IMAGE_H(cam.applied)))
+        return qerrBufferTooSmall;
+    if (cam.nwaiting == QUEUE_LEN)
+        return qerrQueueFull;
+    cam.waiting[cam.nwaiting++] = (Queued){ f, callback, userPtr, userData };
+    if (cam.applied[K_TRIGGER] != 5)
+        complete_first(qerrSuccess);
+    return qerrSuccess;
+}
+
+int QCam_Trigger(void *handle)
+{
+    CHECK_CAMERA(handle);
+    if (cam.nwaiting > 0)
+        complete_first(qerrSuccess);
+    return qerrSuccess;
+}
+
+int QCam_Abort(void *handle)
+{
+    CHECK_CAMERA(handle);
+    while (cam.nwaiting > 0)
+        complete_first(qerrCancelled);
+    return qerrSuccess;
+}
+
+/* Applied like QCam_SendSettingsToCam, then called back with flags 1 and the result. */
+int QCam_QueueSettings(void *handle, Settings *s, AsyncCallback callback, void *userPtr, uint32_t userData)
+{
+    CHECK_CAMERA(handle);
+    callback(userPtr, userData, QCam_SendSettingsToCam(handle, s), 1);
+    return qerrSuccess;
+}
+
+/* ---- Unplugging ---- */
+
+int QCam_RegisterUnpluggedCallback(AsyncCallback callback, void *userPtr)
+{
+    CHECK_LOADED();
+    cam.unplugged = callback;
+    cam.unplugged_user = userPtr;
+    return qerrSuccess;
+}
+
+/* The stand-in's own entry, for tests: pulls the simulated camera's cable. The camera is gone
+   until the driver is loaded again. */
+void QCamSim_PullCable(void)
+{
+    cam.plugged = cam.open = cam.streaming = 0;
+    if (cam.unplugged)
+        cam.unplugged(cam.unplugged_user, CAMERA_ID, qerrUnplugged, 0);
 }

@@ -7,6 +7,8 @@
  * it frees the struct and nulls the pointer.
  */
 using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace QCamManagedDriver
 {
@@ -251,6 +253,80 @@ namespace QCamManagedDriver
         static public QCamM_Err QCamM_Abort(IntPtr handle)
         {
             return (QCamM_Err)Module1.QCam_Abort((void*)handle);
+        }
+
+        // Delegates that native code holds: the driver keeps the three internal callbacks, and each
+        // native block keeps a function pointer to the caller's callback.
+        static readonly QCam_AsyncCallback frameCallback = Module1.InternalFrameCallback;
+        static readonly QCam_AsyncCallback settingsCallback = Module1.InternalSettingsCallback;
+        static readonly QCam_AsyncCallback unpluggedCallback = Module1.InternalUnpluggedCallback;
+        static readonly HashSet<QCamM_AsyncCallback> callersCallbacks = new HashSet<QCamM_AsyncCallback>();
+
+        /// <summary>
+        /// Writes a queued-call record to a new native block, the user pointer that the driver
+        /// hands back to Module1's callback.
+        /// </summary>
+        static void* ToNativeBlock(object record, QCamM_AsyncCallback callback)
+        {
+            lock (callersCallbacks)
+            {
+                callersCallbacks.Add(callback);
+            }
+            void* block = Module1.AllocateObject((ulong)Marshal.SizeOf(record));
+            Marshal.StructureToPtr(record, (IntPtr)block, false);
+            return block;
+        }
+
+        /// <summary>
+        /// Hands the driver a native frame that points at pFrame's buffer. Module1.InternalFrameCallback
+        /// frees it and calls callback with userPtr and userData when the frame completes; the
+        /// pixels land in the caller's buffer.
+        /// </summary>
+        static public QCamM_Err QCamM_QueueFrame(IntPtr handle, QCamM_Frame pFrame,
+            QCamM_AsyncCallback callback, IntPtr userPtr, UInt32 userData)
+        {
+            InternalQueueFrameStruct queued = new InternalQueueFrameStruct();
+            queued.frame = (QCam_Frame*)Module1.AllocateObject((ulong)sizeof(QCam_Frame));
+            queued.frame->pBuffer = (void*)pFrame.pBuffer;
+            queued.frame->bufferSize = pFrame.bufferSize;
+            queued.mFrame = pFrame;
+            queued.callback = callback;
+            queued.userData = userPtr;
+            void* block = ToNativeBlock(queued, callback);
+
+            QCamM_Err ret = (QCamM_Err)Module1.QCam_QueueFrame((void*)handle, queued.frame, frameCallback, block, userData);
+            if (ret != QCamM_Err.qerrSuccess)
+            {
+                // Refused, so no callback will free the frame.
+                Module1.delete((void*)queued.frame);
+                Module1.FreeBlock(block);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// The driver applies the settings and calls callback with userPtr, userData and the result.
+        /// </summary>
+        static public QCamM_Err QCamM_QueueSettings(IntPtr handle, QCamM_SettingsEx pSettings,
+            QCamM_AsyncCallback callback, IntPtr userPtr, UInt32 userData)
+        {
+            InternalQueueSettingsStruct queued = new InternalQueueSettingsStruct();
+            queued.callback = callback;
+            queued.userData = userPtr;
+            return (QCamM_Err)Module1.QCam_QueueSettings((void*)handle, (QCam_Settings*)pSettings.pNatSetEx,
+                                                            settingsCallback, ToNativeBlock(queued, callback), userData);
+        }
+
+        /// <summary>
+        /// The driver calls callback with userPtr, and the camera's id as userData, when a camera
+        /// is unplugged.
+        /// </summary>
+        static public QCamM_Err QCamM_RegisterUnpluggedCallback(QCamM_AsyncCallback callback, IntPtr userPtr)
+        {
+            InternalQueueSettingsStruct registered = new InternalQueueSettingsStruct();
+            registered.callback = callback;
+            registered.userData = userPtr;
+            return (QCamM_Err)Module1.QCam_RegisterUnpluggedCallback(unpluggedCallback, ToNativeBlock(registered, callback));
         }
 
         /// <summary>
