@@ -92,8 +92,10 @@ static const Key keys[NKEYS] =
 
 /* The native settings struct: a size and 64 private values, here the state and the key values. */
 typedef struct { uint32_t size; uint32_t state; int64_t value[NKEYS]; } Settings;
-_Static_assert(sizeof(Settings) <= 4 * 65, "settings fit the native struct");
+#define SETTINGS_SIZE (4 * 65)
+_Static_assert(sizeof(Settings) <= SETTINGS_SIZE, "settings fit the native struct");
 enum { CREATED = 0x51430001, READY = 0x51430002 };
+#define CREATED_OR_READY(s) ((s) && ((s)->state == CREATED || (s)->state == READY))
 
 /* The driver's frame (a caller's buffer and what the camera puts in it) and callback. */
 typedef struct
@@ -244,7 +246,7 @@ int QCam_CreateCameraSettingsStruct(Settings *s)
     if (!s)
         return qerrBadSettings;
     memset(s, 0, sizeof *s);
-    s->size = 4 * 65;
+    s->size = SETTINGS_SIZE;
     s->state = CREATED;
     return qerrSuccess;
 }
@@ -252,7 +254,7 @@ int QCam_CreateCameraSettingsStruct(Settings *s)
 int QCam_ReleaseCameraSettingsStruct(Settings *s)
 {
     CHECK_LOADED();
-    if (!s || (s->state != CREATED && s->state != READY))
+    if (!CREATED_OR_READY(s))
         return qerrBadSettings;
     s->state = 0;
     return qerrSuccess;
@@ -262,7 +264,7 @@ int QCam_ReleaseCameraSettingsStruct(Settings *s)
 static int fill(void *handle, Settings *s, const int64_t *from)
 {
     CHECK_CAMERA(handle);
-    if (!s || (s->state != CREATED && s->state != READY))
+    if (!CREATED_OR_READY(s))
         return qerrBadSettings;
     if (from)
         memcpy(s->value, from, sizeof s->value);
@@ -394,45 +396,46 @@ static double rate(const int64_t *v, uint32_t i, uint32_t j)
 #define IMAGE_W(v) ((v)[K_ROI_W] / (v)[K_BINNING])
 #define IMAGE_H(v) ((v)[K_ROI_H] / (v)[K_BINNING])
 
-/* Valid settings, and a region that lies inside the image they give. */
-static int check_region(const int64_t *v, uint32_t x, uint32_t y, uint32_t w, uint32_t h)
+/* Sums over a region of valid settings what its pixels record per us, and the light of each colour. */
+static int sum_region(const int64_t *v, uint32_t x, uint32_t y, uint32_t w, uint32_t h, double *recorded, double colours[3])
 {
     if (validate(v) != qerrSuccess || w == 0 || h == 0
         || (int64_t)x + w > IMAGE_W(v) || (int64_t)y + h > IMAGE_H(v))
         return qerrInvalidValue;
+    *recorded = colours[0] = colours[1] = colours[2] = 0;
+    for (uint32_t j = y; j < y + h; j++)
+        for (uint32_t i = x; i < x + w; i++)
+        {
+            *recorded += rate(v, i, j);
+            for (int c = 0; c < 3; c++)
+                colours[c] += light(v, i, j, c);
+        }
     return qerrSuccess;
 }
 
 /* The exposure that brings the region's mean to mid-scale. */
 int QCam_AutoExpose(Settings *s, uint32_t x, uint32_t y, uint32_t w, uint32_t h)
 {
+    double recorded, colours[3];
     CHECK_READY(s);
-    int err = check_region(s->value, x, y, w, h);
-    if (err != qerrSuccess)
-        return err;
-    double sum = 0;
-    for (uint32_t j = y; j < y + h; j++)
-        for (uint32_t i = x; i < x + w; i++)
-            sum += rate(s->value, i, j);
-    s->value[K_EXPOSURE] = clamp(K_EXPOSURE, llround(128.0 * w * h / sum));
-    return qerrSuccess;
+    int err = sum_region(s->value, x, y, w, h, &recorded, colours);
+    if (err == qerrSuccess)
+        s->value[K_EXPOSURE] = clamp(K_EXPOSURE, llround(128.0 * w * h / recorded));
+    return err;
 }
 
 /* The red and blue gains that bring the region's red and blue to its green. */
 int QCam_WhiteBalance(Settings *s, uint32_t x, uint32_t y, uint32_t w, uint32_t h)
 {
+    double recorded, colours[3];
     CHECK_READY(s);
-    int err = check_region(s->value, x, y, w, h);
-    if (err != qerrSuccess)
-        return err;
-    double sum[3] = { 0, 0, 0 };
-    for (uint32_t j = y; j < y + h; j++)
-        for (uint32_t i = x; i < x + w; i++)
-            for (int c = 0; c < 3; c++)
-                sum[c] += light(s->value, i, j, c);
-    s->value[K_GAIN_RED] = clamp(K_GAIN_RED, llround(1000 * sum[1] / sum[0]));
-    s->value[K_GAIN_BLUE] = clamp(K_GAIN_BLUE, llround(1000 * sum[1] / sum[2]));
-    return qerrSuccess;
+    int err = sum_region(s->value, x, y, w, h, &recorded, colours);
+    if (err == qerrSuccess)
+    {
+        s->value[K_GAIN_RED] = clamp(K_GAIN_RED, llround(1000 * colours[1] / colours[0]));
+        s->value[K_GAIN_BLUE] = clamp(K_GAIN_BLUE, llround(1000 * colours[1] / colours[2]));
+    }
+    return err;
 }
 
 /* ---- Acquisition ---- */

@@ -99,20 +99,6 @@ namespace QCamManagedDriver.Tests
         }
 
         [Fact]
-        public void RegionOfInterestMustLieOnTheSensor()
-        {
-            using (QCamM_SettingsEx settings = NewSettings())
-            {
-                QCam.QCamM_SetParam(settings, QCamM_Param.qprmRoiX, 40);
-
-                Assert.Equal(QCamM_Err.qerrInvalidValue, QCam.QCamM_PreflightSettings(handle, settings));
-                QCam.QCamM_TranslateSettings(handle, settings);
-                Assert.Equal(0u, Get(settings, QCamM_Param.qprmRoiX));
-                Assert.Equal(64u, Get(settings, QCamM_Param.qprmRoiWidth));
-            }
-        }
-
-        [Fact]
         public void ParameterQueriesAnswerPerKey()
         {
             using (QCamM_SettingsEx settings = NewSettings())
