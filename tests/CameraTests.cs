@@ -62,6 +62,14 @@ namespace QCamManagedDriver.Tests
         }
 
         [Fact]
+        public void ReportedCameraTypesNameOneModelEach()
+        {
+            Assert.Equal("qcCameraRoleraEMC2", ((QCamM_qcCameraType)25).ToString());
+            Assert.Equal("qcCameraRoleraOne", ((QCamM_qcCameraType)26).ToString());
+            Assert.Equal("qcCameraGoBolt", ((QCamM_qcCameraType)35).ToString());
+        }
+
+        [Fact]
         public void OpenGivesAHandleUntilClosed()
         {
             UInt32 width = 0;

@@ -39,10 +39,10 @@ namespace QCamManagedDriver
         qcCameraRoleraEMC2,
         /// <summary>
         /// Implicit members count up from 0, so qcCameraGo21 is 24 and qcCameraRoleraEMC2 is 25.
-        /// The explicit 25 here gives qcCameraRoleraOne that same value, and the two names compare
-        /// equal. Numbering then continues with qcCameraRetigaEXL = 26 through qcCameraGoBolt = 34.
+        /// The explicit 26 here follows it, and numbering then continues with
+        /// qcCameraRetigaEXL = 27 through qcCameraGoBolt = 35.
         /// </summary>
-        qcCameraRoleraOne = 25,
+        qcCameraRoleraOne = 26,
 
         qcCameraRetigaEXL,
         qcCameraRoleraXRL,
