@@ -404,14 +404,11 @@ internal class Module1
 	/// </summary>
 	internal unsafe static void InternalUnpluggedCallback(void* userPtr, uint userData, QCam_Err errcode, uint flags)
 	{
-		InternalQueueSettingsStruct internalQueueSettingsStruct;
-		nint delegateData;
-		delegateData = default(nint);
-		internalQueueSettingsStruct = new InternalQueueSettingsStruct();
+		InternalQueueSettingsStruct internalQueueSettingsStruct = new InternalQueueSettingsStruct();
 		// Unplug notices reuse the settings record layout, so the same structure type is read from
 		// userPtr here.
 		Marshal.PtrToStructure((System.IntPtr)userPtr, (object)internalQueueSettingsStruct);
-		delegateData = internalQueueSettingsStruct.userData;
+		nint delegateData = internalQueueSettingsStruct.userData;
 		// Every unplug notice is forwarded whatever its flags. The native error code is cast
 		// straight to the managed enum, which relies on both enums sharing numeric values.
 		internalQueueSettingsStruct.callback.Invoke(delegateData, userData, (QCamManagedDriver.QCamM_Err)errcode, flags);
@@ -423,18 +420,14 @@ internal class Module1
 	/// </summary>
 	internal unsafe static void InternalFrameCallback(void* userPtr, uint userData, QCam_Err errcode, uint flags)
 	{
-		InternalQueueFrameStruct internalQueueFrameStruct;
-		QCam_Frame* frame;
-		nint delegateData;
-		delegateData = default(nint);
-		internalQueueFrameStruct = new InternalQueueFrameStruct();
+		InternalQueueFrameStruct internalQueueFrameStruct = new InternalQueueFrameStruct();
 		// userPtr is the native block the driver hands back unchanged. It is read into this new
 		// managed instance to recover the managed frame, the callback delegate and the caller's
 		// own data.
 		Marshal.PtrToStructure((System.IntPtr)userPtr, (object)internalQueueFrameStruct);
-		frame = internalQueueFrameStruct.frame;
+		QCam_Frame* frame = internalQueueFrameStruct.frame;
 		QCamManagedDriver.QCamM_AsyncCallback callback = internalQueueFrameStruct.callback;
-		delegateData = internalQueueFrameStruct.userData;
+		nint delegateData = internalQueueFrameStruct.userData;
 		// Only a flags value of 1 carries a native frame to hand over. The managed frame is filled
 		// from the native one before the native block is freed, so swapping these two lines would
 		// copy freed memory. Other flag values leave the native frame alone.
@@ -443,7 +436,7 @@ internal class Module1
 			QCamManagedDriver.QCamUtils.shallowCpyNatFrameToMngFrame(internalQueueFrameStruct.mFrame, frame);
 			// The native frame belongs to this bridge once it has been copied. Only the shallow
 			// copy in the managed frame refers to its contents afterwards.
-			delete((void*)frame);
+			delete(frame);
 		}
 		// The managed callback runs for every flag value, not only when a frame was copied, so
 		// callers see errors and other notices as well.
@@ -455,15 +448,12 @@ internal class Module1
 	/// </summary>
 	internal unsafe static void InternalSettingsCallback(void* userPtr, uint userData, QCam_Err errcode, uint flags)
 	{
-		InternalQueueSettingsStruct internalQueueSettingsStruct;
-		nint delegateData;
-		delegateData = default(nint);
-		internalQueueSettingsStruct = new InternalQueueSettingsStruct();
+		InternalQueueSettingsStruct internalQueueSettingsStruct = new InternalQueueSettingsStruct();
 		// The queued settings record is copied out of native memory before its callback and user
 		// data are used. The object overload of PtrToStructure fills an existing instance, so the
 		// record type must have a sequential or explicit layout.
 		Marshal.PtrToStructure((System.IntPtr)userPtr, (object)internalQueueSettingsStruct);
-		delegateData = internalQueueSettingsStruct.userData;
+		nint delegateData = internalQueueSettingsStruct.userData;
 		// A flags value of zero is dropped without calling back. Only nonzero settings notices
 		// reach the managed callback.
 		if (flags != 0)
