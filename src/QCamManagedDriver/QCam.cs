@@ -91,7 +91,7 @@ namespace QCamManagedDriver
         static public QCamM_Err QCamM_ReleaseCameraSettingsStruct(QCamM_SettingsEx pSettings)
         {
             QCam_Err ret = Module1.QCam_ReleaseCameraSettingsStruct(pSettings.pNatSetEx);
-            Module1.delete((void*)pSettings.pNatSetEx);
+            Module1.delete(pSettings.pNatSetEx);
             pSettings.pNatSetEx = null;
             return (QCamM_Err)ret;
         }
@@ -298,7 +298,7 @@ namespace QCamManagedDriver
             if (ret != QCamM_Err.qerrSuccess)
             {
                 // Refused, so no callback will free the frame.
-                Module1.delete((void*)queued.frame);
+                Module1.delete(queued.frame);
                 Module1.FreeBlock(block);
             }
             return ret;

@@ -51,24 +51,20 @@ namespace QCamManagedDriver
 
         unsafe void NativeClassCleanup()
         {
-            QCam_SettingsEx* tmp = pNatSetEx;
-
-            if (tmp != null)
+            if (pNatSetEx != null)
             {
-                Module1.QCam_ReleaseCameraSettingsStruct(tmp);
-                Module1.delete((void*)pNatSetEx);
+                Module1.QCam_ReleaseCameraSettingsStruct(pNatSetEx);
+                Module1.delete(pNatSetEx);
                 pNatSetEx = null;
             }
         }
 
         unsafe void NativeClassFinalize()
         {
-            QCam_SettingsEx* tmp = pNatSetEx;
-
-            if (tmp != null)
+            if (pNatSetEx != null)
             {
-                Module1.QCam_ReleaseCameraSettingsStruct(tmp);
-                Module1.delete((void*)pNatSetEx);
+                Module1.QCam_ReleaseCameraSettingsStruct(pNatSetEx);
+                Module1.delete(pNatSetEx);
                 pNatSetEx = null;
             }
         }
@@ -77,17 +73,15 @@ namespace QCamManagedDriver
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (true == disposing)
+            if (disposing)
             {
-                QCam_SettingsEx* tmp = pNatSetEx;
-
                 // The driver release is given the pointer, so it runs before delete frees the
                 // memory. Nulling afterwards makes a second Dispose, or a QCam release, find null
                 // and do nothing.
-                if (tmp != null)
+                if (pNatSetEx != null)
                 {
-                    Module1.QCam_ReleaseCameraSettingsStruct(tmp);
-                    Module1.delete((void*)pNatSetEx);
+                    Module1.QCam_ReleaseCameraSettingsStruct(pNatSetEx);
+                    Module1.delete(pNatSetEx);
                     pNatSetEx = null;
                 }
                 return;
