@@ -71,7 +71,7 @@ namespace QCamManagedDriver
 
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected unsafe virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
